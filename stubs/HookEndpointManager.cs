@@ -62,7 +62,7 @@ namespace MonoMod.RuntimeDetour.HookGen {
                 method.Invoke(self, BindingFlags.DoNotWrapExceptions, null, null, null);
                 return;
             }
-            hooks[method][index].DynamicInvoke(new Action<object>(orig => RunHook(method, index - 1, orig)), self);
+            hooks[method][index].DynamicInvoke(new Action<object>(instance => RunHook(method, index - 1, instance)), self);
         }
     }
 }

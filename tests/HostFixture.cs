@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using Example;
-using LostThroughTime;
 using RoR2;
 using UnityEngine;
 using Xunit;
