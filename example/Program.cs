@@ -51,10 +51,9 @@ namespace Example {
             return RenderersByBody.Select(pair => MakeBody(pair.Key, pair.Value)).ToArray();
         }
 
-        public static LostThroughTimePlugin StartPlugin() {
+        public static void StartPlugin() {
             var plugin = new GameObject("BepInEx_Manager").AddComponent<LostThroughTimePlugin>();
             typeof(LostThroughTimePlugin).GetMethod("Start", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(plugin, null);
-            return plugin;
         }
 
         /// <summary>

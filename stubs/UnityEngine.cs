@@ -109,8 +109,9 @@ namespace UnityEngine {
             using (var reader = new StreamReader(stream)) {
                 string line;
                 while ((line = reader.ReadLine()) != null) {
-                    if (line.Trim().Length > 0) {
-                        bundle.assets[line.Trim()] = null;
+                    var path = line.Trim();
+                    if (path.Length > 0) {
+                        bundle.assets[path] = null;
                     }
                 }
             }
