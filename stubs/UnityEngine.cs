@@ -72,8 +72,11 @@ namespace UnityEngine {
     /// </summary>
     public class Transform : Component {
         internal readonly List<Transform> children = new List<Transform>();
+        private Transform parent;
 
         public void SetParent(Transform parent) {
+            this.parent?.children.Remove(this);
+            this.parent = parent;
             parent.children.Add(this);
         }
     }
