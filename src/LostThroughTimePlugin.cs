@@ -107,7 +107,7 @@ namespace LostThroughTime {
         /// Runs the game's own string loading first, so these tokens are added on top of whatever
         /// the language file defined and win over any entry with the same token.
         /// </summary>
-        private static void LanguageLoadStrings(Action<Language> orig, RoR2.Language self) {
+        private static void LanguageLoadStrings(Action<Language> orig, Language self) {
             orig.Invoke(self);
             // Each token here must match the nameToken set on the matching SkinDef in its builder
             // method. A token that is set on a skin but not given a string here has no display
@@ -140,7 +140,7 @@ namespace LostThroughTime {
         private static void BodyCatalogInit() {
             // Awake is non-public, so it can only be found through reflection with the NonPublic
             // and Instance flags.
-            var orig = typeof(SkinDef).GetMethod("Awake", BindingFlags.Default | BindingFlags.Instance | BindingFlags.NonPublic);
+            var orig = typeof(SkinDef).GetMethod("Awake", BindingFlags.Instance | BindingFlags.NonPublic);
             HookEndpointManager.Add(orig, new Action<Action<SkinDef>, SkinDef>(Nothing)); //THIS IS TO PREVENT SKINS FOR CERTAIN CHARACTERS FROM CRASHING
 
             // Each builder catches its own exceptions, so one failing skin does not stop the rest,
